@@ -157,11 +157,10 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
 
 
-            // This average step is only right for an evenly spaced table. With one point it
-            // divides by zero and gives NaN rather than 0, so the check below does not catch that
-            // case.
+            // This average step is only right for an evenly spaced table. With one point it is
+            // 0/0, NaN, which the check below catches as well as 0.
             freq_diff = (double)(outputfreq[outputfreq.Length - 1] - outputfreq[0]) / (outputfreq.Length - 1);
-            if (freq_diff == 0)
+            if (freq_diff == 0 || double.IsNaN(freq_diff))
                 throw new Exception("补偿数据的出错，无数据或着只有1个频点数据");
             // Rounds to the nearest table point, assuming the points are evenly spaced. For
             // example, with 1500-3000 over 16 points the step is 100, so 1549 gives 0.99 and index

@@ -445,11 +445,9 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             {
                 AT32_value = (uint)(this.AT32_Atten / 30);
             }
-            // The upper bound here is 30, even though the message text says 32; the largest code
-            // is 15, which fits AT34_LENGTH of 4 bits.
             if ((AT34_Atten % 2 != 0) || (AT34_Atten > 30) || (AT34_Atten < 0))
             {
-                throw (new Exception("AT34 input value error, should be 2 step,and the value is 0-32"));
+                throw (new Exception("AT34 input value error, should be 2 step,and the value is 0-30"));
             }
             else
             {
