@@ -77,12 +77,14 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                 throw new Exception("补偿数据的输入频率出错，需要在10-6000MHz");
             }
             // Picks the first point at or above vco_freq, so a frequency between points uses the
-            // higher one. Above the last point, i ends at Length and the lookup below throws.
+            // higher one. Above the last point there is none, and the frequency is refused.
             for (i = 0; i < outputfreq.Length; i++)
             {
                 if (outputfreq[i] >= vco_freq)
                     break;
             }
+            if (i == outputfreq.Length)
+                throw new Exception("补偿数据的输入频率高于CSV文件的最高频点");
             attenuation_31_current = attenuation_31[i];
             attenuation_38_current = attenuation_38[i];
         }
