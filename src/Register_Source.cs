@@ -104,7 +104,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         public decimal[] DAC_value_save = DAC_value;
         public int DAC_Mode_save = 0; //0 for freq level 1 for ALC level
         public decimal[] LO2_REF_value_save = LO2_REF_value;
-        public decimal[] LO2_PLL_value_save = LO2_REF_value;
+        public decimal[] LO2_PLL_value_save = LO2_PLL_value;
         public int ABUS_Select_save = ABUS_Select;
         public bool overload_protect = true;
         private Source_LO_CSV_RW myLOcal = new Source_LO_CSV_RW();
