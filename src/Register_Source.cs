@@ -1201,7 +1201,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             string Status_Reg_book;
             string temp_read_data = "";
             // The mode register is saved and zeroed, and RFUtility is set, for the duration of the
-            // read; both are restored only when the read succeeds.
+            // read; both are restored whether or not the read succeeds.
             string Mode_Reg_temp = this.Read_Data(Mode_Reg_address);
             this.Write_Data("0", Mode_Reg_address);
             this.Write_Data("1", RFUtility_address);
@@ -1225,6 +1225,8 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
             if (temp_read == 0)
             {
+                this.Write_Data("0", RFUtility_address);
+                this.Write_Data(Mode_Reg_temp, Mode_Reg_address);
                 MessageBox.Show("Read Status Register failed");
                 return "";
             }
@@ -1624,6 +1626,8 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
             if (temp_read == 0)
             {
+                this.Write_Data("0", RFUtility_address);
+                this.Write_Data(Mode_Reg_temp, Mode_Reg_address);
                 MessageBox.Show("Read Status Register failed");
                 return "";
             }
