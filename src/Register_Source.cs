@@ -466,9 +466,8 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             Temp_deg = Temp_deg << (AT31_LENGTH);
             Temp_deg = (AT31_value) + Temp_deg;
 
-            // DAC_DATA_LENGTH (16) is used as the radix, so the packed word becomes a hex string
-            // for Write_Data.
-            string RfAtten_value = Convert.ToString(Temp_deg, DAC_DATA_LENGTH);
+            // The packed word goes to Write_Data as a hex string.
+            string RfAtten_value = Convert.ToString(Temp_deg, 16);
             Write_Data(RfAtten_value, RfAtten_address);
         }
         /// <summary>
@@ -524,7 +523,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             RfControl_Temp = Switch_U18[Switch_U18_Num] + RfControl_Temp;
             RfControl_Temp = RfControl_Temp << U17_LENGTH;
             RfControl_Temp = Switch_U17[Switch_U17_Num] + RfControl_Temp;
-            string RfControl_value = Convert.ToString(RfControl_Temp, DAC_DATA_LENGTH);
+            string RfControl_value = Convert.ToString(RfControl_Temp, 16);
             Write_Data(RfControl_value, RfControl_address);
         }
         /// <summary>
@@ -558,7 +557,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             LOControl_Temp = this.Switch_U15[Switch_U15_Num] + LOControl_Temp;
             LOControl_Temp = LOControl_Temp << U16_LENGTH;
             LOControl_Temp = this.Switch_U16[Switch_U16_Num] + LOControl_Temp;
-            string LOControl_value = Convert.ToString(LOControl_Temp, DAC_DATA_LENGTH);
+            string LOControl_value = Convert.ToString(LOControl_Temp, 16);
             Write_Data(LOControl_value, LOControl_address);
         }
         /// <summary>
@@ -578,7 +577,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             LOControl_Temp = DAC_Num + LOControl_Temp;
             LOControl_Temp = LOControl_Temp << DAC_DATA_LENGTH;
             LOControl_Temp = (long)DAC_value[DAC_Num] + LOControl_Temp;
-            string DAC_RAM_value = Convert.ToString(LOControl_Temp, DAC_DATA_LENGTH);
+            string DAC_RAM_value = Convert.ToString(LOControl_Temp, 16);
             Write_Data(DAC_RAM_value, DAC_RAM_address);
 
             if (TriggerOrInstantMode)
@@ -642,7 +641,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             ABUS_Control_Temp = ABUS_Control_Temp + ADC_READY;
             ABUS_Control_Temp = ABUS_Control_Temp << BYTE_CODE_TRIGGER;
             ABUS_Control_Temp = ABUS_Control_Temp + ABUS_Select_local;
-            string ABUS_Control_value = Convert.ToString(ABUS_Control_Temp, DAC_DATA_LENGTH);
+            string ABUS_Control_value = Convert.ToString(ABUS_Control_Temp, 16);
             this.Write_Data(ABUS_Control_value, ABUS_Control_address);
             my_debug.Write_Data(RF_Analog_Starter_Value, my_debug.Command_Reg_address);
 
@@ -653,7 +652,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                 temp_read = my_debug.Read_Data(my_debug.Status_Reg_address);
                 if (temp_read != "")
                 {
-                    int temp_read_convert = Convert.ToInt32(temp_read, DAC_DATA_LENGTH);
+                    int temp_read_convert = Convert.ToInt32(temp_read, 16);
                     if (((0x01 & temp_read_convert) == 0x01))
                     {
                         successread = 1;
@@ -674,7 +673,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             else
             {
                 temp_read = my_debug.Read_Data(my_debug.ABUS_Value_address);
-                double ADC_Value_temp = Convert.ToInt64(temp_read, DAC_DATA_LENGTH);
+                double ADC_Value_temp = Convert.ToInt64(temp_read, 16);
                 // Maps the 16-bit ADC code onto -10 to +10 V: 0 gives -10 V, 32768 gives 0 V, and
                 // 65535 gives about +9.9997 V.
                 ADC_Value = ADC_Value_temp * 2.0 * 10 / 65536 - 10;
@@ -1724,9 +1723,8 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             temp_write |= LO_Address << 25;
             temp_write |= Data << 1;
             temp_write |= write_clock;
-            // DAC_DATA_LENGTH is 16 here and is used only as the numeric base, so the word is
-            // rendered as hex without leading zeros.
-            string LO_Command = Convert.ToString(temp_write, DAC_DATA_LENGTH);
+            // The word is rendered as hex without leading zeros.
+            string LO_Command = Convert.ToString(temp_write, 16);
             return LO_Command;
         }
         /// <summary>
@@ -1766,7 +1764,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                 // Shifts the header left by 32 bits and adds the parsed hex value, so the 8-digit
                 // limit checked above keeps the data inside those 32 bits; the header sits above
                 // them.
-                DataBuffer = ((DataBuffer << REGISTER_BYTE_LENGTH * 8) + Convert.ToInt64(DataBuffer_string, DAC_DATA_LENGTH));
+                DataBuffer = ((DataBuffer << REGISTER_BYTE_LENGTH * 8) + Convert.ToInt64(DataBuffer_string, 16));
                 DATA_BUFFER = new byte[DATABUFFER_BYTE_LENGTH];
                 // The packed value is 45 bits (DATABUFFER_BIT_LENGTH) but travels in 6 bytes (48
                 // bits), so it is shifted left by 3 to left-justify it and the transmitted bits
