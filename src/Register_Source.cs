@@ -659,7 +659,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                         break;
                     }
                 }
-                System.Threading.Thread.Sleep(Register_Source.MAX_CONTROLS_NUM);
+                System.Threading.Thread.Sleep(100);
 
             }
 
@@ -1220,7 +1220,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                     temp_read = 1;
                     break;
                 }
-                System.Threading.Thread.Sleep(Register_Source.MAX_CONTROLS_NUM);
+                System.Threading.Thread.Sleep(100);
             }
             if (temp_read == 0)
             {
@@ -1621,7 +1621,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                     temp_read = 1;
                     break;
                 }
-                System.Threading.Thread.Sleep(Register_Source.MAX_CONTROLS_NUM);
+                System.Threading.Thread.Sleep(100);
             }
             if (temp_read == 0)
             {
