@@ -1029,8 +1029,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         
         public void LO2_REF_Write()
         {
-            string temp_value_read = DAC_COMMAND_TRG;
-            string LO2_REF_SEND_MASK = DAC_COMMAND_TRG;
+            string LO2_REF_SEND_MASK = "00000001";
             String[] LO2_REF_Register = new String[20]{ "00000040",
                                                         "02000004",
                                                         "04000004",
@@ -1058,7 +1057,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
             if (TriggerOrInstantMode)
             {
-                this.Write_Data(temp_value_read, Command_Reg_address);
+                this.Write_Data(DAC_COMMAND_TRG, Command_Reg_address);
             }
         }
 
@@ -1075,8 +1074,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             int LOADCommand_Code = 16;
             int LO_PDM = 0;
             string[] LO2_REF_Register = new string[5];
-            string LO_SEND_MASK = DAC_COMMAND_TRG;
-            string temp_value_read = DAC_COMMAND_TRG;
+            string LO_SEND_MASK = "00000001";
             // The index 6 and 7 fields are stored in steps of 3; for example 0 gives DIVA code 3
             // and 3 gives code 2.
             LO2_DIVA_Code = 3 - (int)(LO2_REF_value[6] / 3);
@@ -1143,7 +1141,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
             if (TriggerOrInstantMode)
             {
-                this.Write_Data(temp_value_read, Command_Reg_address);
+                this.Write_Data(DAC_COMMAND_TRG, Command_Reg_address);
             }
         }
         /// <summary>
@@ -1153,14 +1151,12 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         {
             int data = (int)LO2_REF_value[2];
             string LO_Command = "";
-            string temp_value = DAC_COMMAND_TRG;
-            string temp_value_read = DAC_COMMAND_TRG;
-            this.Write_Data(temp_value, this.Send_Mask_address);
+            this.Write_Data("00000001", this.Send_Mask_address);
             LO_Command = this.ComLODataHMC(0, 2, data);
             this.Write_Data(LO_Command, this.LO2_REF_address);
             if (TriggerOrInstantMode)
             {
-                this.Write_Data(temp_value_read, Command_Reg_address);
+                this.Write_Data(DAC_COMMAND_TRG, Command_Reg_address);
             }
         }
         /// <summary>
@@ -1172,9 +1168,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             int F_offset = (int)LO2_REF_value[4];
             int DATA = 0x400000;
             string LO_Command = "";
-            string temp_value_read = DAC_COMMAND_TRG;
-            string temp_value = DAC_COMMAND_TRG;
-            this.Write_Data(temp_value, this.Send_Mask_address);
+            this.Write_Data("00000001", this.Send_Mask_address);
 
             int CPC = current;
             int DITHREN = 100;
@@ -1189,7 +1183,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             this.Write_Data(LO_Command, this.LO2_REF_address);
             if (TriggerOrInstantMode)
             {
-                this.Write_Data(temp_value_read, Command_Reg_address);
+                this.Write_Data(DAC_COMMAND_TRG, Command_Reg_address);
             }
         }
         public string LO2_REF_Read()
@@ -1241,8 +1235,6 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         public void LO2_PLL_Write()
         {
 
-            string temp_value = "00000002";
-            string temp_value_read = DAC_COMMAND_TRG;
             string[] LO2_PLL_Register_Beagle22 = new String[20]{ "00000040",
                                                         "02000004",
                                                         "04000002",
@@ -1287,7 +1279,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
 
             // Send mask 2 routes the following writes to the LO2 PLL synthesizer; the LO2
             // reference writes use mask 1.
-            this.Write_Data(temp_value, this.Send_Mask_address);
+            this.Write_Data("00000002", this.Send_Mask_address);
 
             // Reference_50MHz picks the table that gets sent. The two tables differ only in the
             // third word.
@@ -1307,7 +1299,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
             if (TriggerOrInstantMode)
             {
-                this.Write_Data(temp_value_read, Command_Reg_address);
+                this.Write_Data(DAC_COMMAND_TRG, Command_Reg_address);
             }
         }
 
@@ -1327,7 +1319,6 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             string[] LO2_PLLps_Register = new string[6];
             string[] LO2_PLL_Register = new string[5];
             string LO_SEND_MASK = "00000002";
-            string temp_value_read = DAC_COMMAND_TRG;
             LO2_DIVA_Code = 3 - (int)(LO2_PLL_value[6] / 3);
             LO_PDM = 1 - (int)(LO2_PLL_value[7] / 3);
 
@@ -1549,7 +1540,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
             if (TriggerOrInstantMode)
             {
-                this.Write_Data(temp_value_read, Command_Reg_address);
+                this.Write_Data(DAC_COMMAND_TRG, Command_Reg_address);
             }
         }
 
@@ -1560,14 +1551,12 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         {
             int data = (int)LO2_PLL_value[2];
             string LO_Command = "";
-            string temp_value = "00000002";
-            string temp_value_read = DAC_COMMAND_TRG;
-            this.Write_Data(temp_value, this.Send_Mask_address);
+            this.Write_Data("00000002", this.Send_Mask_address);
             LO_Command = this.ComLODataHMC(0, 2, data);
             this.Write_Data(LO_Command, this.LO2_PLL_address);
             if (TriggerOrInstantMode)
             {
-                this.Write_Data(temp_value_read, Command_Reg_address);
+                this.Write_Data(DAC_COMMAND_TRG, Command_Reg_address);
             }
         }
         /// <summary>
@@ -1579,9 +1568,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             int F_offset = (int)LO2_PLL_value[4];
             int DATA = 0x400000;
             string LO_Command = "";
-            string temp_value = "00000002";
-            string temp_value_read = DAC_COMMAND_TRG;
-            this.Write_Data(temp_value, this.Send_Mask_address);
+            this.Write_Data("00000002", this.Send_Mask_address);
 
             int CPC = current;
             int DITHREN = 100;
@@ -1594,7 +1581,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             this.Write_Data(LO_Command, this.LO2_PLL_address);
             if (TriggerOrInstantMode)
             {
-                this.Write_Data(temp_value_read, Command_Reg_address);
+                this.Write_Data(DAC_COMMAND_TRG, Command_Reg_address);
             }
         }
         public string LO2_PLL_Read()
@@ -1687,7 +1674,6 @@ namespace Agilent.NPIM943X.Modulator_and_Source
 
             string LO2_CalData = Application.StartupPath.ToString() + "\\csv\\Source_LOcaldata.csv";
             string temp_PLL = "1400408C";
-            string temp_value_read = DAC_COMMAND_TRG;
             string LO_SEND_MASK = "00000002";
             // With autocal 0 the saved calibration file is loaded and the VCO word is switched,
             // which changes bit 12 of the data word.
@@ -1700,7 +1686,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             Write_Data(temp_PLL, LO2_PLL_address);
             if (TriggerOrInstantMode)
             {
-                this.Write_Data(temp_value_read, Command_Reg_address);
+                this.Write_Data(DAC_COMMAND_TRG, Command_Reg_address);
             }
 
         }
