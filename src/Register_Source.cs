@@ -425,7 +425,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
             else
             {
-                AT31_value = (uint)((uint)(this.AT31_Atten / 0.5));
+                AT31_value = (uint)(this.AT31_Atten / 0.5);
             }
 
             if ((this.AT38_Atten % 0.5 != 0) || (AT38_Atten > 31.5) || (AT38_Atten < 0))
@@ -434,7 +434,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
             else
             {
-                AT38_value = (uint)((uint)(this.AT38_Atten / 0.5));
+                AT38_value = (uint)(this.AT38_Atten / 0.5);
             }
 
             if ((this.AT32_Atten % 30 != 0) || (AT32_Atten > 30) || (AT32_Atten < 0))
@@ -629,11 +629,11 @@ namespace Agilent.NPIM943X.Modulator_and_Source
 
             if (this.TEMP_EN_H == true)
             {
-                ABUS_Control_Temp = (long)0x01;
+                ABUS_Control_Temp = 0x01;
             }
             else
             {
-                ABUS_Control_Temp = (long)0x00;
+                ABUS_Control_Temp = 0x00;
             }
             // Control word: the TEMP_EN_H bit, then the ADC_READY bit, then a 4-bit channel
             // select. For example TEMP_EN_H with channel 7 gives 0x37.
@@ -1416,7 +1416,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                     Reference_LO = 50;
                     if (Reference_LO != LO2_REF_value[0])
                     {
-                        LO2_REF_value[0] = (decimal)50;
+                        LO2_REF_value[0] = 50;
                         this.LO2_REF_Output_set();
                         LO2_PLL_value[1] = LO2_REF_value[0];
                         REF = (double)LO2_PLL_value[1];
@@ -1433,7 +1433,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                     Reference_LO = 50;
                     if (Reference_LO != LO2_REF_value[0])
                     {
-                        LO2_REF_value[0] = (decimal)50;
+                        LO2_REF_value[0] = 50;
                         this.LO2_REF_Output_set();
                         LO2_PLL_value[1] = LO2_REF_value[0];
                         REF = (double)LO2_PLL_value[1];
@@ -1632,8 +1632,8 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         /// </summary>
         public void LO2_PLL_Calibration()
         {
-            string LO_File_Source = Application.StartupPath.ToString() + "\\csv\\Source_LOsetting.csv";
-            string LO2_CalData = Application.StartupPath.ToString() + "\\csv\\Source_LOcaldata.csv";
+            string LO_File_Source = Application.StartupPath + "\\csv\\Source_LOsetting.csv";
+            string LO2_CalData = Application.StartupPath + "\\csv\\Source_LOcaldata.csv";
             myLOcal.readtestsetting(LO_File_Source);
 
             // The point count includes both ends: start 1000, end 2000 and step 100 give 11. A
@@ -1672,7 +1672,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             int autocal = 0;
             autocal = (int)LO2_PLL_value[8];
 
-            string LO2_CalData = Application.StartupPath.ToString() + "\\csv\\Source_LOcaldata.csv";
+            string LO2_CalData = Application.StartupPath + "\\csv\\Source_LOcaldata.csv";
             string temp_PLL = "1400408C";
             string LO_SEND_MASK = "00000002";
             // With autocal 0 the saved calibration file is loaded and the VCO word is switched,
@@ -1705,7 +1705,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             // HMC word layout: bit 31 is the read flag, bits 25 and up hold the chip register
             // address, and the data starts at bit 1 with bit 0 left as 0. Data wider than 24 bits
             // would run into the address field.
-            temp_write |= ((int)ReadorWrite << 31);
+            temp_write |= (ReadorWrite << 31);
             temp_write |= LO_Address << 25;
             temp_write |= Data << 1;
             temp_write |= write_clock;
@@ -1726,13 +1726,13 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             // The header starts from DEBUG_SPI (2), shifted by the 3-bit SPI select field, then
             // the 6-bit register address and the 1-bit read/write flag; 3+6+1 plus the 3 high bits
             // from DEBUG_SPI give the 13-bit READ_BIT_LENGTH.
-            DataBuffer = (long)(DEBUG_SPI);
+            DataBuffer = DEBUG_SPI;
             DataBuffer <<= (SOURCE_SPI_BIT_LENGTH);
             DataBuffer = (long)(DataBuffer);
             DataBuffer <<= (REGISTER_ADDRESS_BIT_LENGTH);
-            DataBuffer += (long)(Register_Address);
+            DataBuffer += Register_Address;
             DataBuffer <<= (READ_WRITE_Flag_BIT_LENGTH);
-            DataBuffer += (long)(Read_Write_Flag);
+            DataBuffer += Read_Write_Flag;
             byte[] DATA_BUFFER;
             int i;
             if ((DataBuffer_string != "") && (Read_Write_Flag == WRITE_Flag))
