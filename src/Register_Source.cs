@@ -1723,12 +1723,12 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         private byte[] String_To_DataBuffer(string DataBuffer_string, int Register_Address, int Read_Write_Flag)
         {
             long DataBuffer = 0;
-            // The header starts from DEBUG_SPI (2), shifted by the 3-bit SPI select field, then
-            // the 6-bit register address and the 1-bit read/write flag; 3+6+1 plus the 3 high bits
-            // from DEBUG_SPI give the 13-bit READ_BIT_LENGTH.
+            // The header is DEBUG_SPI (2) above the 3-bit SPI select field, which holds
+            // SOURCE_SPI, then the 6-bit register address and the 1-bit read/write flag; 3+6+1
+            // plus the 3 high bits from DEBUG_SPI give the 13-bit READ_BIT_LENGTH.
             DataBuffer = DEBUG_SPI;
             DataBuffer <<= (SOURCE_SPI_BIT_LENGTH);
-            DataBuffer = (long)(DataBuffer);
+            DataBuffer += SOURCE_SPI;
             DataBuffer <<= (REGISTER_ADDRESS_BIT_LENGTH);
             DataBuffer += Register_Address;
             DataBuffer <<= (READ_WRITE_Flag_BIT_LENGTH);
