@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Agilent.NPITestbase.FTDIoperation;
 using Agilent.NPIM943X.Debug;
 using System.Threading;
-using System.Data.SqlClient;
 using Agilent.NPITestbase.CSVreadwrite;
 
 namespace Agilent.NPIM943X.Modulator_and_Source
@@ -403,7 +402,6 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         /// </summary>
         public void Close_Source()
         {
-            Register_Debug Temp_Deg = new Register_Debug();
             Register_Debug.myFTDI = myFTDI;
             myFTDI.FDTI_close();
         }
