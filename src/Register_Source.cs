@@ -455,17 +455,17 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             // Packs, from high to low bits: AT32 (1 bit), AT34 (4 bits), AT38 (6 bits), AT31 (6
             // bits). For example AT31=31.5, AT38=31.5, AT34=30 and AT32=30 give codes 63, 63, 15
             // and 1, which is 0x1FFFF.
-            long Temp_deg = AT32_value;
-            Temp_deg = Temp_deg << (AT34_LENGTH);
-            Temp_deg = AT34_value + Temp_deg;
+            long RfAtten_Temp = AT32_value;
+            RfAtten_Temp = RfAtten_Temp << (AT34_LENGTH);
+            RfAtten_Temp = AT34_value + RfAtten_Temp;
 
-            Temp_deg = Temp_deg << (AT38_LENGTH);
-            Temp_deg = AT38_value + Temp_deg;
-            Temp_deg = Temp_deg << (AT31_LENGTH);
-            Temp_deg = (AT31_value) + Temp_deg;
+            RfAtten_Temp = RfAtten_Temp << (AT38_LENGTH);
+            RfAtten_Temp = AT38_value + RfAtten_Temp;
+            RfAtten_Temp = RfAtten_Temp << (AT31_LENGTH);
+            RfAtten_Temp = (AT31_value) + RfAtten_Temp;
 
             // The packed word goes to Write_Data as a hex string.
-            string RfAtten_value = Convert.ToString(Temp_deg, 16);
+            string RfAtten_value = Convert.ToString(RfAtten_Temp, 16);
             Write_Data(RfAtten_value, RfAtten_address);
         }
         /// <summary>
@@ -570,12 +570,12 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             // The RAM word is DAC_Mode, then a 4-bit DAC index, then a 16-bit level. A fractional
             // decimal level is truncated by the long cast, and a level above 0xFFFF would run into
             // the index bits.
-            long LOControl_Temp = DAC_Mode;
-            LOControl_Temp = LOControl_Temp << DAC_ADDRESS_LENGTH;
-            LOControl_Temp = DAC_Num + LOControl_Temp;
-            LOControl_Temp = LOControl_Temp << DAC_DATA_LENGTH;
-            LOControl_Temp = (long)DAC_value[DAC_Num] + LOControl_Temp;
-            string DAC_RAM_value = Convert.ToString(LOControl_Temp, 16);
+            long DAC_RAM_Temp = DAC_Mode;
+            DAC_RAM_Temp = DAC_RAM_Temp << DAC_ADDRESS_LENGTH;
+            DAC_RAM_Temp = DAC_Num + DAC_RAM_Temp;
+            DAC_RAM_Temp = DAC_RAM_Temp << DAC_DATA_LENGTH;
+            DAC_RAM_Temp = (long)DAC_value[DAC_Num] + DAC_RAM_Temp;
+            string DAC_RAM_value = Convert.ToString(DAC_RAM_Temp, 16);
             Write_Data(DAC_RAM_value, DAC_RAM_address);
 
             if (TriggerOrInstantMode)
