@@ -1187,9 +1187,9 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         public string LO2_REF_Read()
         {
             int address = (int)LO2_REF_value[5];
-            int temp_read = 0;
+            int successread = 0;
             string LO_Command;
-            string Status_Reg_book;
+            string Status_Reg_value;
             string temp_read_data = "";
             // The mode register is saved and zeroed, and RFUtility is set, for the duration of the
             // read; both are restored whether or not the read succeeds.
@@ -1202,19 +1202,19 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             for (int i = 0; i < 10; i++)
             {
 
-                Status_Reg_book = this.Read_Data(Status_Reg_address);
+                Status_Reg_value = this.Read_Data(Status_Reg_address);
                 // Status bit 1 (0x02) signals that LO readback data is ready. An empty status
                 // string makes Convert.ToInt32 throw.
-                int tempread = Convert.ToInt32(Status_Reg_book, 16);
+                int tempread = Convert.ToInt32(Status_Reg_value, 16);
                 int temp_mask = tempread & 0x02;
                 if (temp_mask == 0x02)
                 {
-                    temp_read = 1;
+                    successread = 1;
                     break;
                 }
                 System.Threading.Thread.Sleep(100);
             }
-            if (temp_read == 0)
+            if (successread == 0)
             {
                 this.Write_Data("0", RFUtility_address);
                 this.Write_Data(Mode_Reg_temp, Mode_Reg_address);
@@ -1585,9 +1585,9 @@ namespace Agilent.NPIM943X.Modulator_and_Source
         public string LO2_PLL_Read()
         {
             int address = (int)LO2_PLL_value[5];
-            int temp_read = 0;
+            int successread = 0;
             string LO_Command;
-            string Status_Reg_book;
+            string Status_Reg_value;
             string temp_read_data = "";
             string Mode_Reg_temp = this.Read_Data(Mode_Reg_address);
             this.Write_Data("0", Mode_Reg_address);
@@ -1598,17 +1598,17 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             for (int i = 0; i < 10; i++)
             {
 
-                Status_Reg_book = this.Read_Data(Status_Reg_address);
-                int tempread = Convert.ToInt32(Status_Reg_book, 16);
+                Status_Reg_value = this.Read_Data(Status_Reg_address);
+                int tempread = Convert.ToInt32(Status_Reg_value, 16);
                 int temp_mask = tempread & 0x02;
                 if (temp_mask == 0x02)
                 {
-                    temp_read = 1;
+                    successread = 1;
                     break;
                 }
                 System.Threading.Thread.Sleep(100);
             }
-            if (temp_read == 0)
+            if (successread == 0)
             {
                 this.Write_Data("0", RFUtility_address);
                 this.Write_Data(Mode_Reg_temp, Mode_Reg_address);
