@@ -1065,7 +1065,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             double REF = (double)LO2_REF_value[1];
             int RCount = (int)LO2_REF_value[2];
             double OutputFreq;
-            int Fraction_Code, RANGE_Code;
+            int Divider_Code, RANGE_Code;
             int LO2_DIVA_Code = 0;
             int INT, FRAC;
             int temp_write = 0;
@@ -1084,7 +1084,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             // used directly.
             if (Frequency > 3000)
             {
-                Fraction_Code = 1;
+                Divider_Code = 1;
                 RANGE_Code = 1;
                 OutputFreq = Frequency / 2;
             }
@@ -1092,19 +1092,19 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             {
                 // The divider is always even and keeps the VCO at or below 3000; f=48 gives 62,
                 // which matches the fixed value used below 48.
-                Fraction_Code = (int)(1500 / Frequency) * 2;
+                Divider_Code = (int)(1500 / Frequency) * 2;
                 RANGE_Code = 0;
-                OutputFreq = Frequency * Fraction_Code;
+                OutputFreq = Frequency * Divider_Code;
             }
             else if (Frequency < 48)
             {
-                Fraction_Code = 62;
+                Divider_Code = 62;
                 RANGE_Code = 0;
-                OutputFreq = Frequency * Fraction_Code;
+                OutputFreq = Frequency * Divider_Code;
             }
             else
             {
-                Fraction_Code = 1;
+                Divider_Code = 1;
                 RANGE_Code = 0;
                 OutputFreq = Frequency;
             }
@@ -1126,10 +1126,10 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                 LO2_REF_Register[1] = this.ComLODataHMC(0, 5, 8344);
             }
             // Only the low 6 bits of the divider are written into the register-5 word.
-            Fraction_Code = Fraction_Code % 64;
+            Divider_Code = Divider_Code % 64;
             // Builds the register-5 word: PDM at bit 15, the 2-bit DIVA code at bit 13, the
             // divider at bit 7, and the load command (16) in the low bits.
-            temp_write = (LO_PDM << 15) + (LO2_DIVA_Code << 13) + (Fraction_Code << 7) + LOADCommand_Code;
+            temp_write = (LO_PDM << 15) + (LO2_DIVA_Code << 13) + (Divider_Code << 7) + LOADCommand_Code;
             LO2_REF_Register[0] = this.ComLODataHMC(0, 5, temp_write);
             // The writes go out in array order, range word first and the fraction last. The
             // fraction write is sent after INT.
@@ -1309,7 +1309,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             int autocal = (int)LO2_PLL_value[8];
             int RCount = (int)LO2_PLL_value[2];
             double OutputFreq;
-            int Fraction_Code, RANGE_Code;
+            int Divider_Code, RANGE_Code;
             int LO2_DIVA_Code = 0;
             int INT, FRAC;
             int LOADCommand_Code = 16;
@@ -1322,25 +1322,25 @@ namespace Agilent.NPIM943X.Modulator_and_Source
 
             if (Frequency > 3000)
             {
-                Fraction_Code = 1;
+                Divider_Code = 1;
                 RANGE_Code = 1;
                 OutputFreq = Frequency / 2;
             }
             else if ((Frequency >= 48) && (Frequency < 1500))
             {
-                Fraction_Code = (int)(1500 / Frequency) * 2;
+                Divider_Code = (int)(1500 / Frequency) * 2;
                 RANGE_Code = 0;
-                OutputFreq = Frequency * Fraction_Code;
+                OutputFreq = Frequency * Divider_Code;
             }
             else if (Frequency < 48)
             {
-                Fraction_Code = 62;
+                Divider_Code = 62;
                 RANGE_Code = 0;
-                OutputFreq = Frequency * Fraction_Code;
+                OutputFreq = Frequency * Divider_Code;
             }
             else
             {
-                Fraction_Code = 1;
+                Divider_Code = 1;
                 RANGE_Code = 0;
                 OutputFreq = Frequency;
             }
@@ -1523,8 +1523,8 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                 LO2_PLLps_Register[1] = this.ComLODataHMC(0, 5, 2200);
             }
 
-            Fraction_Code = Fraction_Code % 64;
-            tempPLLps = (LO_PDM << 15) + (LO2_DIVA_Code << 13) + (Fraction_Code << 7) + LOADCommand_Code;
+            Divider_Code = Divider_Code % 64;
+            tempPLLps = (LO_PDM << 15) + (LO2_DIVA_Code << 13) + (Divider_Code << 7) + LOADCommand_Code;
             LO2_PLLps_Register[0] = this.ComLODataHMC(0, 5, tempPLLps);
             // Reorders the words so they go out as range, divider, VCO compensation, INT, FRAC.
             LO2_PLL_Register[0] = LO2_PLLps_Register[1];
