@@ -1362,9 +1362,9 @@ namespace Agilent.NPIM943X.Modulator_and_Source
             }
 
             // INT is taken against a fixed 50 PFD first, only to find the fractional position
-            // temp_crack. INT is computed again below once the real reference is known.
+            // INT_fraction. INT is computed again below once the real reference is known.
             INT = (int)(OutputFreq * RCount / PFD_frequency);
-            double temp_crack = OutputFreq * RCount / PFD_frequency - INT;
+            double INT_fraction = OutputFreq * RCount / PFD_frequency - INT;
             decimal Reference_LO = 0;
             if (this.LOCombinedtuningmode)
             {
@@ -1375,12 +1375,12 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                 // These windows surround fractions near 0, 1/4, 1/3, 1/2, 2/3 and 3/4. In combined
                 // mode a fraction inside one moves the reference synthesizer to a value from
                 // Refchange instead of 50.
-                if ((temp_crack <= 0.03125 && temp_crack > 0) || (temp_crack >= 0.96875 && temp_crack < 1) ||
-                    (temp_crack >= 0.234375 && temp_crack < 0.25) || (temp_crack > 0.25 && temp_crack <= 0.265625) ||
-                    (temp_crack >= 0.3177083333333333 && temp_crack < 0.3333333333333333) || (temp_crack > 0.3333333333333333 && temp_crack <= 0.3489583333333333) ||
-                    (temp_crack >= 0.46875 && temp_crack < 0.5) || (temp_crack > 0.5 && temp_crack <= 0.53125) ||
-                    (temp_crack >= 0.6510416666666666 && temp_crack < 0.6666666666666666) || (temp_crack > 0.6666666666666666 && temp_crack <= 0.6822916666666666) ||
-                    (temp_crack >= 0.734375 && temp_crack < 0.75) || (temp_crack > 0.75 && temp_crack <= 0.765625))
+                if ((INT_fraction <= 0.03125 && INT_fraction > 0) || (INT_fraction >= 0.96875 && INT_fraction < 1) ||
+                    (INT_fraction >= 0.234375 && INT_fraction < 0.25) || (INT_fraction > 0.25 && INT_fraction <= 0.265625) ||
+                    (INT_fraction >= 0.3177083333333333 && INT_fraction < 0.3333333333333333) || (INT_fraction > 0.3333333333333333 && INT_fraction <= 0.3489583333333333) ||
+                    (INT_fraction >= 0.46875 && INT_fraction < 0.5) || (INT_fraction > 0.5 && INT_fraction <= 0.53125) ||
+                    (INT_fraction >= 0.6510416666666666 && INT_fraction < 0.6666666666666666) || (INT_fraction > 0.6666666666666666 && INT_fraction <= 0.6822916666666666) ||
+                    (INT_fraction >= 0.734375 && INT_fraction < 0.75) || (INT_fraction > 0.75 && INT_fraction <= 0.765625))
                 {
                     // The Refchange index is the integer channel minus 29, clamped to the table,
                     // so channel 29 maps to entry 0 and anything past the end maps to the last
@@ -1406,8 +1406,8 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                         REF = (double)LO2_PLL_value[1];
                     }
                     INT = (int)(OutputFreq * RCount / REF);
-                    temp_crack = OutputFreq * RCount / REF - INT;
-                    FRAC = (int)(Math.Pow(2, 24) * temp_crack + 0.5);
+                    INT_fraction = OutputFreq * RCount / REF - INT;
+                    FRAC = (int)(Math.Pow(2, 24) * INT_fraction + 0.5);
                 }
                 else
                 {
@@ -1420,8 +1420,8 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                         REF = (double)LO2_PLL_value[1];
                     }
                     INT = (int)(OutputFreq * RCount / REF);
-                    temp_crack = OutputFreq * RCount / REF - INT;
-                    FRAC = (int)(Math.Pow(2, 24) * temp_crack + 0.5);
+                    INT_fraction = OutputFreq * RCount / REF - INT;
+                    FRAC = (int)(Math.Pow(2, 24) * INT_fraction + 0.5);
                 }
             }
             else
@@ -1446,8 +1446,8 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                     REF = (double)LO2_PLL_value[1];
                 }
                 INT = (int)(OutputFreq * RCount / REF);
-                temp_crack = OutputFreq * RCount / REF - INT;
-                FRAC = (int)(Math.Pow(2, 24) * temp_crack + 0.5);
+                INT_fraction = OutputFreq * RCount / REF - INT;
+                FRAC = (int)(Math.Pow(2, 24) * INT_fraction + 0.5);
             }
 
 
