@@ -1740,7 +1740,7 @@ namespace Agilent.NPIM943X.Modulator_and_Source
                     MessageBox.Show("Input Data is not matched with Bit_length");
                     // A one-byte array is the error signal; Write_Data treats any buffer of length
                     // 1 as a conversion failure and sends nothing.
-                    byte[] error_databuffer = new byte[1]; ;
+                    byte[] error_databuffer = new byte[1];
                     DATA_BUFFER = error_databuffer;
                     return DATA_BUFFER;
                 }
